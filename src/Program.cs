@@ -54,6 +54,8 @@ namespace LanviNix.WCFUnity.Sample
 
                 // A graceful Close is reached only when every call succeeded. Failures go to the
                 // catch blocks instead.
+                channelFactoryA.Close();
+                channelFactoryB.Close();
                 serviceHostA.Close();
                 serviceHostB.Close();
 
