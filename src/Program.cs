@@ -31,7 +31,7 @@ namespace LanviNix.WCFUnity.Sample
 
                 // Random values only vary the printed arguments. Any int, including negatives, is
                 // accepted by OperationB and OperationE.
-                Random r = new Random(); ;
+                Random r = new Random();
                 Console.WriteLine("channel A calling to Operation A");
                 channelA.OperationA();
 
